@@ -1,0 +1,42 @@
+namespace CALBEVEX.Mobile.Data
+{
+    /// <summary>
+    /// Each message type adds only its key string and passes stream URL, title and description
+    /// unchanged to the base.
+    /// </summary>
+    public class StartLongRunningTaskMessage : BaseMusicDetails
+    {
+        public new const string START_TASK_MESSAGE = "StartLongRunningTaskMessage";
+
+        public StartLongRunningTaskMessage(string streamUrl, string title, string description)
+            : base(streamUrl, title, description)
+        {
+
+        }
+    }
+
+    public class PlayerVolumeDownTaskMessage : BaseMusicDetails
+    {
+        /// <summary>
+        /// This key separates a volume-down request from the start and volume-up messages.
+        /// </summary>
+        public new const string PLAYER_VOLUME_DOWN_TASK_MESSAGE = "PlayerVolumeDownTaskMessage";
+
+        public PlayerVolumeDownTaskMessage(string streamUrl, string title, string description)
+            : base(streamUrl, title, description)
+        {
+
+        }
+    }
+
+    public class PlayerVolumeUpTaskMessage : BaseMusicDetails
+    {
+        public new const string PLAYER_VOLUME_UP_TASK_MESSAGE = "PlayerVolumeUpTaskMessage";
+
+        public PlayerVolumeUpTaskMessage(string streamUrl, string title, string description)
+            : base(streamUrl, title, description)
+        {
+
+        }
+    }
+}

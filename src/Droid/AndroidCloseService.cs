@@ -1,0 +1,16 @@
+using CALBEVEX.Mobile.Services;
+using Java.Lang;
+
+namespace CALBEVEX.Mobile.Droid
+{
+    /// <summary>
+    /// Ends the whole process with exit status 0 rather than just finishing the current activity.
+    /// </summary>
+    public class AndroidCloseService : ICloseService
+    {
+        public void Close()
+        {
+            JavaSystem.Exit(0);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+#pragma warning disable 1591
+
+namespace CALBEVEX.Mobile.Droid {
+    
+    
+    /// <summary>
+    ///  Helper class that wraps up resource IDs with better intellisense support etc.
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.0.93")]
+    public partial class Resource {
+        static Resource() {
+            global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+        }
+            
+    }
+}
+#pragma warning restore 1591
