@@ -1,6 +1,7 @@
 using CALBEVEX.Mobile.Services;
 using Java.Lang;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CALBEVEX.Mobile.Droid.AndroidCloseService))]
 namespace CALBEVEX.Mobile.Droid
 {
     /// <summary>

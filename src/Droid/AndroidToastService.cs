@@ -2,6 +2,7 @@ using Android.App;
 using Android.Widget;
 using CALBEVEX.Mobile.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CALBEVEX.Mobile.Droid.AndroidToastService))]
 namespace CALBEVEX.Mobile.Droid
 {
     public class AndroidToastService :IToastService

@@ -8,7 +8,6 @@ using CALBEVEX.Mobile.Data;
 using CALBEVEX.Mobile.Extensions;
 using CALBEVEX.Mobile.Helpers;
 using FFImageLoading;
-using Java.Util.Zip;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;

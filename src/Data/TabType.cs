@@ -1,0 +1,11 @@
+namespace CALBEVEX.Mobile.Data
+{
+    public enum TabType
+    {
+        Stream,
+        Info,
+        Playlist,
+        PrizeGame,
+        Interactive
+    }
+}

@@ -1,0 +1,7 @@
+namespace CALBEVEX.Mobile.Services
+{
+    public interface ICloseService
+    {
+        void Close();
+    }
+}
