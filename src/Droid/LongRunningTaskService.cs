@@ -55,14 +55,15 @@ namespace CALBEVEX.Mobile.Droid
             return null;
         }
 
-        // Every intent overwrites the stream, title and description extras, so an intent without
-        // them clears those fields (UpdateUI then resets the description from "Content"). The stop
+        // Every intent overwrites the stream and description extras, so an intent without them
+        // clears those fields (UpdateUI then resets the description from "Content"); the title is
+        // kept until an intent brings another. The stop
         // subscription is added again on every command. An unknown action throws. Sticky means the
         // system may restart the service, possibly with a null intent.
         public override StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId)
         {
             _streamUrl = intent.GetStringExtra("StreamUrl");
-            _title = intent.GetStringExtra("Title");
+            _title = intent.GetStringExtra("Title") ?? _title;
             _description = intent.GetStringExtra("Description");
 
             MessagingCenter.Subscribe<PlayerFinishedTaskMessage>(this, PlayerFinishedTaskMessage.
@@ -156,7 +157,7 @@ namespace CALBEVEX.Mobile.Droid
                 {
                     using (var audioFocusRequestBuilder = new AudioFocusRequestClass.Builder(AudioFocus.Gain))
                     {
-                        var audioFocusRequest = audioFocusRequestBuilder.Build();
+                        var audioFocusRequest = audioFocusRequestBuilder.SetOnAudioFocusChangeListener(this).Build();
 
                         var result = audioManager.RequestAudioFocus(audioFocusRequest);
 
@@ -486,7 +487,7 @@ namespace CALBEVEX.Mobile.Droid
         /// On any playback error, both the stop and finished messages are sent so the service shuts
         /// down.
         /// </summary>
-        public void OnPlayerError(ExoPlayer.ExoPlaybackException error)
+        public override void OnPlayerError(ExoPlayer.ExoPlaybackException error)
         {
 
             MessagingCenter.Send<StopLongRunningTaskMessage>(new StopLongRunningTaskMessage(), StopLongRunningTaskMessage.
@@ -497,7 +498,7 @@ namespace CALBEVEX.Mobile.Droid
         }
 
 
-        public void OnPlayerStateChanged(bool playWhenReady, int playbackState)
+        public override void OnPlayerStateChanged(bool playWhenReady, int playbackState)
         {
             // The finished message is sent only when the stream reaches its end.
             if (playbackState == ExoPlayer.IPlayer.StateEnded)

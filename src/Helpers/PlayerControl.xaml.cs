@@ -83,6 +83,7 @@ namespace CALBEVEX.Mobile.Helpers
             IsVisible = IsPlaying = true;
 
             AudioUrl = streamUrl;
+            Title = title;
             DescriptionLabel.Text = Description = description;
             SetIsLoading(true);
             MessagingCenter.Send(new StartLongRunningTaskMessage(AudioUrl, Title, Description), nameof(StartLongRunningTaskMessage));

@@ -58,6 +58,14 @@ namespace Android.OS
     {
     }
 
+    /// <summary>
+    /// The app's main thread, as a lock: services and player callbacks run holding it, one at a time.
+    /// </summary>
+    public class Looper
+    {
+        public static Looper MainLooper { get; } = new Looper();
+    }
+
     public enum BuildVersionCodes
     {
         O = 26
@@ -160,32 +168,27 @@ namespace Android.Content
         /// </summary>
         public void StartService(Intent service)
         {
-            Android.App.Service running;
-            bool created = false;
-            lock (RunningServices)
+            lock (Android.OS.Looper.MainLooper)
             {
-                if (!RunningServices.TryGetValue(service.Type, out running))
+                if (!RunningServices.TryGetValue(service.Type, out var running))
                 {
                     running = (Android.App.Service)Activator.CreateInstance(service.Type);
                     RunningServices[service.Type] = running;
-                    created = true;
+                    running.OnCreate();
                 }
+                running.OnStartCommand(service, 0, 1);
             }
-            if (created)
-                running.OnCreate();
-            running.OnStartCommand(service, 0, 1);
         }
 
         public bool StopService(Intent name)
         {
-            Android.App.Service running;
-            lock (RunningServices)
+            lock (Android.OS.Looper.MainLooper)
             {
-                if (!RunningServices.Remove(name.Type, out running))
+                if (!RunningServices.Remove(name.Type, out var running))
                     return false;
+                running.OnDestroy();
+                return true;
             }
-            running.OnDestroy();
-            return true;
         }
 
         /// <summary>
@@ -193,7 +196,7 @@ namespace Android.Content
         /// </summary>
         public static T RunningService<T>() where T : Android.App.Service
         {
-            lock (RunningServices)
+            lock (Android.OS.Looper.MainLooper)
                 return RunningServices.TryGetValue(typeof(T), out var running) ? (T)running : null;
         }
     }

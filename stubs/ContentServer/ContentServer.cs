@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 public class ContentServer
 {
     const int MetaInt = 1024;
-    const int BlocksPerTrack = 15;
+    const int BlocksPerTrack = 20;
     static readonly TimeSpan BlockDelay = TimeSpan.FromMilliseconds(100);
 
     static readonly Dictionary<string, string[]> Tracks = new Dictionary<string, string[]>

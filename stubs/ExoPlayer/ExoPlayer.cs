@@ -101,17 +101,28 @@ namespace Com.Google.Android.Exoplayer2
                     await stream.ReadExactlyAsync(metadata, token);
                     var title = Regex.Match(Encoding.UTF8.GetString(metadata), "StreamTitle='(.*?)';");
                     if (title.Success)
-                        _metadataOutputs.ForEach(output => output.OnMetadata(new Metadata.Metadata($"ICY: title=\"{title.Groups[1].Value}\"")));
+                        OnMainThread(token, () => _metadataOutputs.ForEach(output =>
+                            output.OnMetadata(new Metadata.Metadata($"ICY: title=\"{title.Groups[1].Value}\""))));
                 }
-                _listeners.ForEach(listener => listener.OnPlayerStateChanged(PlayWhenReady, IPlayer.StateEnded));
+                OnMainThread(token, () => _listeners.ForEach(listener => listener.OnPlayerStateChanged(PlayWhenReady, IPlayer.StateEnded)));
             }
             catch (Exception e) when (!token.IsCancellationRequested)
             {
-                _listeners.ForEach(listener => listener.OnPlayerError(new ExoPlaybackException(e.Message, e)));
+                OnMainThread(token, () => _listeners.ForEach(listener => listener.OnPlayerError(new ExoPlaybackException(e.Message, e))));
             }
             catch (Exception)
             {
                 // Released: the reading stops.
+            }
+        }
+
+        // Callbacks run on the app's main thread, and not once the player is released.
+        static void OnMainThread(CancellationToken token, Action callback)
+        {
+            lock (global::Android.OS.Looper.MainLooper)
+            {
+                if (!token.IsCancellationRequested)
+                    callback();
             }
         }
 

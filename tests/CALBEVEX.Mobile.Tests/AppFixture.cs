@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -75,6 +77,34 @@ namespace CALBEVEX.Mobile.Tests
         public PlayerControl Bar => MainPage.Children.OfType<BaseContentPage>()
             .Select(page => page.PageMainGrid?.Children.OfType<PlayerControl>().FirstOrDefault())
             .First(bar => bar != null);
+
+        public static LongRunningTaskService Service => Android.Content.Context.RunningService<LongRunningTaskService>();
+
+        public static Com.Google.Android.Exoplayer2.SimpleExoPlayer Player =>
+            (Com.Google.Android.Exoplayer2.SimpleExoPlayer)typeof(LongRunningTaskService)
+                .GetField("_player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Service);
+
+        public static void Press(string action) =>
+            Notification.Actions.First(button => button.Title == action).ActionIntent.Send();
+
+        /// <summary>
+        /// Taps a stream row of the first tab, as a finger does.
+        /// </summary>
+        public ListViewPage TapStream(int row)
+        {
+            var page = Show<ListViewPage>();
+            page.FindByName<ListView>("StreamList").SelectedItem = page.Streams[row];
+            return page;
+        }
+
+        public void StopPlaying()
+        {
+            App.PlayerManager.StopPlayer();
+            Eventually(() => Service == null && !Bar.IsVisible, "playback stops");
+        }
+
+        public static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
 
         public static void Eventually(Func<bool> condition, string what, int timeoutMs = 10000)
         {
