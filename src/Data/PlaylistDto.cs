@@ -1,7 +1,11 @@
+using System.ComponentModel;
+
 namespace CALBEVEX.Mobile.Data
 {
-    public class PlaylistDto : IAd ,IPlayable
+    public class PlaylistDto : IAd ,IPlayable, INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public int Id { get; set; }
 
         public string Description { get; set; }
@@ -21,7 +25,16 @@ namespace CALBEVEX.Mobile.Data
 
         public string Url { get; set; }
 
-        public string LikeIcon { get; set; }
+        private string _likeIcon;
+        public string LikeIcon
+        {
+            get => _likeIcon;
+            set
+            {
+                _likeIcon = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(LikeIcon)));
+            }
+        }
 
         public string AudioUrl => Mp3Url;
         public string HistoryUrl { get; set; }

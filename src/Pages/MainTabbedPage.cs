@@ -12,7 +12,8 @@ namespace CALBEVEX.Mobile.Pages
         }
 
         /// <summary>
-        /// The shown page handles back first, then open player details close; else the app closes.
+        /// The shown page handles back first, then open player details close; else the app closes, and
+        /// the activity finishes as back would have it.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
@@ -26,7 +27,7 @@ namespace CALBEVEX.Mobile.Pages
             }
 
             DependencyService.Get<ICloseService>().Close();
-            return true;
+            return base.OnBackButtonPressed();
         }
     }
 }

@@ -71,7 +71,7 @@ namespace CALBEVEX.Mobile.Pages
             var tapGesture = (Image) sender;
             var id = await tapGesture.FindAnyTapParameter<object>();
 
-            var playlist = Playlists.Where(p => !p.IsAd).First(p => p.Id.ToString() == id as string);
+            var playlist = Playlists.Where(p => !p.IsAd).First(p => p.Id.ToString() == id.ToString());
             if (likes.Contains(id.ToString()))
             {
                 likes.Remove(id.ToString());
