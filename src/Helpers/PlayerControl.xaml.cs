@@ -131,6 +131,9 @@ namespace CALBEVEX.Mobile.Helpers
 
         void SetIsLoading(bool isLoading)
         {
+            // Until the service reports that playback started, a spinner stands in for the button.
+            LoadingIndicator.IsVisible = LoadingIndicator.IsRunning = isLoading;
+            PlayStopImage.IsVisible = !isLoading;
         }
 
         const double AutoScrollDelay = 20;

@@ -27,6 +27,8 @@ namespace CALBEVEX.Mobile.Tests
             Assert.Equal("Prvi radio", Notification.Title);
             Assert.Equal(new[] { "STOP", "PAUZIRAJ" }, Notification.Actions.Select(button => button.Title));
             Assert.Equal("Prvi radio uživo", _app.Bar.FindByName<Label>("DescriptionLabel").Text);
+            Assert.True(_app.Bar.FindByName<Image>("PlayStopImage").IsVisible);
+            Assert.False(_app.Bar.FindByName<ActivityIndicator>("LoadingIndicator").IsVisible);
 
             _app.TapStream(1);
             Eventually(() => Service == null && Notification == null && !_app.Bar.IsVisible, "the same row stops it");
