@@ -332,7 +332,6 @@ namespace Android.App
     [Flags]
     public enum StartCommandFlags
     {
-        Redelivery = 1
     }
 
     public abstract class Service : Context
@@ -542,7 +541,6 @@ namespace Android.Media
 
     public enum AudioFocusRequest
     {
-        Failed = 0,
         Granted = 1
     }
 
