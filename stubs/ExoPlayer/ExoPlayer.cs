@@ -81,7 +81,6 @@ namespace Com.Google.Android.Exoplayer2
             {
                 using var request = new HttpRequestMessage(HttpMethod.Get, ApiUri(new Uri(source.Uri.ToString())));
                 request.Headers.Add("Icy-MetaData", "1");
-                request.Headers.TryAddWithoutValidation("User-Agent", source.UserAgent);
                 using var response = await Client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token);
                 response.EnsureSuccessStatusCode();
                 var metaInt = response.Headers.TryGetValues("icy-metaint", out var values) ? int.Parse(values.First()) : 0;
@@ -181,20 +180,14 @@ namespace Com.Google.Android.Exoplayer2.Upstream
     {
         public DefaultHttpDataSourceFactory(string userAgent)
         {
-            UserAgent = userAgent;
         }
-
-        internal string UserAgent { get; }
     }
 
     public class DefaultDataSourceFactory : Java.Lang.Object
     {
         public DefaultDataSourceFactory(Context context, Java.Lang.Object listener, DefaultHttpDataSourceFactory baseDataSourceFactory)
         {
-            UserAgent = baseDataSourceFactory.UserAgent;
         }
-
-        internal string UserAgent { get; }
     }
 }
 
@@ -213,12 +206,9 @@ namespace Com.Google.Android.Exoplayer2.Source
             Extractor.DefaultExtractorsFactory extractorsFactory, Java.Lang.Object eventHandler, Java.Lang.Object eventListener)
         {
             Uri = uri;
-            UserAgent = dataSourceFactory.UserAgent;
         }
 
         internal global::Android.Net.Uri Uri { get; }
-
-        internal string UserAgent { get; }
     }
 
     public class TrackGroupArray : Java.Lang.Object
