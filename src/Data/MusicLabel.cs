@@ -17,8 +17,9 @@ namespace CALBEVEX.Mobile.Data
         public MusicLabel(string titleToParse)
         {
 
-            // Null or empty input gives empty strings, never null, so bindings always get a value.
-            if (string.IsNullOrEmpty(titleToParse))
+            // Null, empty or dashes-only input gives empty strings, never null, so bindings always
+            // get a value.
+            if (string.IsNullOrEmpty(titleToParse?.Trim('-')))
             {
                 Title = string.Empty;
                 Subtitle = string.Empty;

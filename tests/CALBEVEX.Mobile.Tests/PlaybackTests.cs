@@ -138,6 +138,8 @@ namespace CALBEVEX.Mobile.Tests
             Eventually(() => history.ItemsSource?.Cast<MusicLabel>().Any() == true, "the history shows");
             var played = history.ItemsSource.Cast<MusicLabel>().Last();
             Assert.Equal(("Plavi talas", "Leto u gradu"), (played.Title, played.Subtitle));
+            var dashes = new MusicLabel("--");
+            Assert.Equal(("", ""), (dashes.Title, dashes.Subtitle));
 
             Tap(Descendants(details).OfType<Image>().First(image => (image.Source as FileImageSource)?.File == "arrowDown.png"));
             Assert.Empty(page.PageMainGrid.Children.OfType<PlayerOverview>());
