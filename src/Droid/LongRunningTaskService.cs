@@ -58,14 +58,18 @@ namespace CALBEVEX.Mobile.Droid
         // Every intent overwrites the stream and description extras, so an intent without them
         // clears those fields (UpdateUI then resets the description from "Content"); the title is
         // kept until an intent brings another. The stop
-        // subscription is added again on every command. An unknown action throws. Sticky means the
-        // system may restart the service, possibly with a null intent.
+        // subscription is renewed on every command. An unknown action throws. Sticky means the
+        // system may restart the service, possibly with a null intent, which is ignored.
         public override StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId)
         {
+            if (intent == null)
+                return StartCommandResult.Sticky;
+
             _streamUrl = intent.GetStringExtra("StreamUrl");
             _title = intent.GetStringExtra("Title") ?? _title;
             _description = intent.GetStringExtra("Description");
 
+            MessagingCenter.Unsubscribe<PlayerFinishedTaskMessage>(this, PlayerFinishedTaskMessage.PLAYER_FINISHED_TASK_MESSAGE);
             MessagingCenter.Subscribe<PlayerFinishedTaskMessage>(this, PlayerFinishedTaskMessage.
                 PLAYER_FINISHED_TASK_MESSAGE, (message) =>
                 {
@@ -120,7 +124,7 @@ namespace CALBEVEX.Mobile.Droid
         }
 
 
-        // After Release the field still points at the released player and is not set back to null.
+        // After Release the field is set back to null, so the next Play makes a new player.
         // Removing the foreground state also removes the notification.
         void Stop()
         {
@@ -131,6 +135,7 @@ namespace CALBEVEX.Mobile.Droid
                 _player.PlayWhenReady = false;
 
             _player.Release();
+            _player = null;
             StopForeground(true);
 
 
@@ -196,18 +201,20 @@ namespace CALBEVEX.Mobile.Droid
             catch (System.Exception ex)
             {
                 System.Console.WriteLine("Unable to start playback: " + ex);
+                MessagingCenter.Send<PlayerFinishedTaskMessage>(new PlayerFinishedTaskMessage(), PlayerFinishedTaskMessage.
+                    PLAYER_FINISHED_TASK_MESSAGE);
             }
         }
 
-        // Keeps Wi-Fi awake while streaming with the screen off. Stop releases the lock and drops
-        // it.
+        // Keeps Wi-Fi awake while streaming with the screen off. The lock is acquired once, when it
+        // is made, so that Stop's one release frees it; Stop then drops it.
         void AquireWifiLock()
         {
             if (wifiLock == null)
             {
                 wifiLock = wifiManager.CreateWifiLock(WifiMode.Full, "xamarin_wifi_lock");
+                wifiLock.Acquire();
             }
-            wifiLock.Acquire();
         }
 
         void ReleaseWifiLock()
@@ -300,6 +307,7 @@ namespace CALBEVEX.Mobile.Droid
         public override void OnDestroy()
         {
             Stop();
+            MessagingCenter.Unsubscribe<PlayerFinishedTaskMessage>(this, PlayerFinishedTaskMessage.PLAYER_FINISHED_TASK_MESSAGE);
             base.OnDestroy();
         }
 
@@ -327,8 +335,8 @@ namespace CALBEVEX.Mobile.Droid
 
 
         // Full loss stops and releases playback. A short loss pauses it. Ducking drops the volume
-        // to 0.1, and regaining focus restores it to 1.0. The short-loss cases assume a player
-        // already exists.
+        // to 0.1, and regaining focus restores it to 1.0. The short-loss cases do nothing without
+        // a player.
         public void OnAudioFocusChange(AudioFocus focusChange)
         {
             switch (focusChange)
@@ -347,11 +355,12 @@ namespace CALBEVEX.Mobile.Droid
                     Stop();
                     break;
                 case AudioFocus.LossTransient:
-                    _player.PlayWhenReady = false;
+                    if (_player != null)
+                        _player.PlayWhenReady = false;
 
                     break;
                 case AudioFocus.LossTransientCanDuck:
-                    if (_player.PlayWhenReady)
+                    if (_player != null && _player.PlayWhenReady)
                     {
                         _player.Volume = 0.1f;
                     }

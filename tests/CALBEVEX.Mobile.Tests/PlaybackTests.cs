@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading;
 using Android.Media;
+using CALBEVEX.Mobile.Droid;
 using CALBEVEX.Mobile.Data;
 using CALBEVEX.Mobile.Helpers;
 using Xamarin.Forms;
@@ -41,6 +42,10 @@ namespace CALBEVEX.Mobile.Tests
 
             Tap(_app.Bar.FindByName<Image>("PlayStopImage"));
             Eventually(() => Service == null && Notification == null && !_app.Bar.IsVisible, "the bar's button stops it");
+
+            var restarted = new LongRunningTaskService();
+            restarted.OnCreate();
+            Assert.Equal(Android.App.StartCommandResult.Sticky, restarted.OnStartCommand(null, 0, 1));
         }
 
         [Fact]
@@ -119,6 +124,9 @@ namespace CALBEVEX.Mobile.Tests
             AudioManager.ChangeFocus(AudioFocus.Loss);
             Assert.False(player.PlayWhenReady);
             Assert.Null(Notification);
+
+            MessagingCenter.Send(new StartLongRunningTaskMessage("https://content.example/stream/1", "Prvi radio", ""), nameof(StartLongRunningTaskMessage));
+            Eventually(() => Notification?.Text == "Plavi talas - Leto u gradu", "it plays again on a new player");
 
             _app.StopPlaying();
         }
