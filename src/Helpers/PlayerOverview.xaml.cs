@@ -16,7 +16,6 @@ namespace CALBEVEX.Mobile.Helpers
 	public partial class PlayerOverview : ContentView
 	{
 		PlayerItem _item;
-		public bool IsVisible { get; set; }
 		public PlayerOverview()
 		{
 			InitializeComponent();
@@ -52,6 +51,7 @@ namespace CALBEVEX.Mobile.Helpers
 			if (item.History?.Count > 0)
 			{
 				History.ItemsSource = item.History.Select(h => new MusicLabel(h));
+				History.ItemTapped -= ItemSelected;
 				History.ItemTapped += ItemSelected;
 			}
 
@@ -94,6 +94,7 @@ namespace CALBEVEX.Mobile.Helpers
 						Device.BeginInvokeOnMainThread(() =>
 						{
 							History.ItemsSource = historyItems;
+							History.ItemTapped -= ItemSelected;
 							History.ItemTapped += ItemSelected;
 						});
 					}

@@ -140,6 +140,7 @@ namespace CALBEVEX.Mobile.Tests
 
             Tap(arrow);
             var details = page.PageMainGrid.Children.OfType<PlayerOverview>().Single();
+            Assert.True(details.IsVisible);
             Assert.False(page.ElementToHide.IsVisible);
             Assert.Equal("Plavi talas - Leto u gradu", details.FindByName<Label>("ItemTitle").Text);
             var history = details.FindByName<ListView>("History");
@@ -152,6 +153,7 @@ namespace CALBEVEX.Mobile.Tests
             Tap(Descendants(details).OfType<Image>().First(image => (image.Source as FileImageSource)?.File == "arrowDown.png"));
             Assert.Empty(page.PageMainGrid.Children.OfType<PlayerOverview>());
             Assert.True(page.ElementToHide.IsVisible);
+            Assert.False(((VisualElement)details).IsVisible);
 
             Tap(arrow);
             details.GestureRecognizers.OfType<SwipeGestureRecognizer>().Single().SendSwiped(details, SwipeDirection.Down);
