@@ -92,6 +92,7 @@ namespace CALBEVEX.Mobile.Pages
                     {
                         await Launcher.OpenAsync(_tab.AdLink);
                     }
+                    ((ListView)sender).SelectedItem = null;
                     return;
                 }
 
@@ -140,18 +141,20 @@ namespace CALBEVEX.Mobile.Pages
             try
             {
                 // Withdraws the previous vote before casting the new one. With no earlier vote
-                // this sends itemId=-1.
+                // this sends itemId=-1. Once withdrawn, the old vote is no longer remembered.
                 await WebService.GetAsync<object>($"https://content.example/api/InteractiveControllerApi/vote/3?isVotedFor=false&itemId={votedForId}");
+                Preferences.Set($"VOTED_FOR{tabId}", -1);
                 await WebService.GetAsync<object>($"https://content.example/api/InteractiveControllerApi/vote/3?isVotedFor=true&itemId={_selected.Id}");
                 _toastService.ShortToast("Vaš glas je zabeležen!");
 
-                // Stored only after both requests succeed, so a failed send leaves the old choice
-                // as the remembered vote.
+                // Stored only after both requests succeed, so a failed withdrawal leaves the old
+                // choice as the remembered vote.
                 Preferences.Set($"VOTED_FOR{tabId}", _selected.Id);
             }
             catch(Exception e)
             {
                 Console.WriteLine("You are using older version of API.");
+                _toastService.ShortToast("Slanje nije uspelo, pokušajte ponovo.");
             }
             finally
             {

@@ -57,8 +57,8 @@ namespace CALBEVEX.Mobile.Pages
                     if (!string.IsNullOrEmpty(tab.AdLink))
                     {
                         Device.OpenUri(new Uri(tab.AdLink));
-                        listView.SelectedItem = null;
                     }
+                    listView.SelectedItem = null;
                     return;
                 }
                 await App.PlayerManager.PlayOrStop(playList);
