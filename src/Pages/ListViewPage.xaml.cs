@@ -65,6 +65,7 @@ namespace CALBEVEX.Mobile.Pages
                 {
                     if (!string.IsNullOrEmpty(_tab.AdLink))
                         Device.OpenUri(new Uri(_tab.AdLink));
+                    (sender as ListView).SelectedItem = null;
                     return;
                 }
                 else

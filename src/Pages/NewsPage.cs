@@ -39,8 +39,8 @@ namespace CALBEVEX.Mobile.Pages {
             if (news.IsAd) {
                 if (!string.IsNullOrEmpty(_tab.AdLink)) {
                     Device.OpenUri(new Uri(_tab.AdLink));
-                    (sender as ListView).SelectedItem = null;
                 }
+                (sender as ListView).SelectedItem = null;
                 return;
             }
             if (string.IsNullOrEmpty(news.Url)) {
