@@ -108,6 +108,7 @@ namespace CALBEVEX.Mobile.Tests
             toasts = Toast.Shown.Count;
             Click(button);
             Assert.Equal("Vaš glas je zabeležen!", LastToastAfter(toasts));
+            Eventually(() => button.Text == "GLASAJ ZA PESMU", "the button comes back");
             Assert.Equal(1, _app.Server.Votes[3]);
             Assert.Equal(3, Preferences.Get("VOTED_FOR4", -1));
 
@@ -119,8 +120,8 @@ namespace CALBEVEX.Mobile.Tests
             toasts = Toast.Shown.Count;
             Click(button);
             Assert.Equal("Vaš glas je zabeležen!", LastToastAfter(toasts));
+            Eventually(() => button.Text == "GLASAJ ZA PESMU", "the button comes back");
             Assert.Equal((0, 1), (_app.Server.Votes[3], _app.Server.Votes[2]));
-            Assert.Equal("GLASAJ ZA PESMU", button.Text);
 
             var nextLaunch = new InteractivePage(new TabDto { Id = 4, Items = new List<TabItemDto> { new TabItemDto { Id = 2 }, new TabItemDto { Id = 3 } } });
             nextLaunch.InitPage();
