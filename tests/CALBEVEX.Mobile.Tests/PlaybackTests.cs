@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Threading;
 using Android.Media;
-using CALBEVEX.Mobile.Droid;
 using CALBEVEX.Mobile.Data;
+using CALBEVEX.Mobile.Droid;
 using CALBEVEX.Mobile.Helpers;
 using Xamarin.Forms;
 using Xunit;
