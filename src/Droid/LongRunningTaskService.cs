@@ -419,7 +419,7 @@ namespace CALBEVEX.Mobile.Droid
             var title = intent.GetStringExtra("Title");
             var description = intent.GetStringExtra("Description");
             MessagingCenter.Send<PlayerVolumeDownTaskMessage>(
-                new PlayerVolumeDownTaskMessage(streamUrl, title, description), "PlayerVolumeDownTaskMessage");
+                new PlayerVolumeDownTaskMessage(streamUrl, title, description), PlayerVolumeDownTaskMessage.PLAYER_VOLUME_DOWN_TASK_MESSAGE);
         }
     }
 
@@ -432,7 +432,7 @@ namespace CALBEVEX.Mobile.Droid
             var title = intent.GetStringExtra("Title");
             var description = intent.GetStringExtra("Description");
             MessagingCenter.Send<PlayerVolumeUpTaskMessage>(
-                new PlayerVolumeUpTaskMessage(streamUrl, title, description), "PlayerVolumeUpTaskMessage");
+                new PlayerVolumeUpTaskMessage(streamUrl, title, description), PlayerVolumeUpTaskMessage.PLAYER_VOLUME_UP_TASK_MESSAGE);
         }
     }
 

@@ -50,11 +50,11 @@ namespace CALBEVEX.Mobile.Droid
         {
             // The message type and the string key both have to match what the sender publishes, or
             // the handler never runs.
-            MessagingCenter.Subscribe<StartLongRunningTaskMessage>(this, "StartLongRunningTaskMessage", (message) =>
+            MessagingCenter.Subscribe<StartLongRunningTaskMessage>(this, StartLongRunningTaskMessage.START_TASK_MESSAGE, (message) =>
             {
                 // Every request goes to the same service; the action string tells the service
                 // which operation to perform.
-                Intent startServiceIntent = new Intent("com.calbevex.action.PLAY", Uri.Empty, this, typeof(LongRunningTaskService));
+                Intent startServiceIntent = new Intent(LongRunningTaskService.ActionPlay, Uri.Empty, this, typeof(LongRunningTaskService));
                 startServiceIntent.PutExtra("StreamUrl", message.StreamUrl);
                 startServiceIntent.PutExtra("Title", message.Title);
                 startServiceIntent.PutExtra("Description", message.Description);
@@ -64,14 +64,14 @@ namespace CALBEVEX.Mobile.Droid
                 StartService(startServiceIntent);
 
             });
-            MessagingCenter.Subscribe<StopLongRunningTaskMessage>(this, "StopLongRunningTaskMessage", (message) =>
+            MessagingCenter.Subscribe<StopLongRunningTaskMessage>(this, StopLongRunningTaskMessage.STOP_TASK_MESSAGE, (message) =>
             {
                 StopLongRunningTaskService();
             });
 
-            MessagingCenter.Subscribe<PlayerVolumeDownTaskMessage>(this, "PlayerVolumeDownTaskMessage", (message) =>
+            MessagingCenter.Subscribe<PlayerVolumeDownTaskMessage>(this, PlayerVolumeDownTaskMessage.PLAYER_VOLUME_DOWN_TASK_MESSAGE, (message) =>
             {
-                Intent startServiceIntent = new Intent("com.calbevex.action.VOLDOWN", Uri.Empty, this, typeof(LongRunningTaskService));
+                Intent startServiceIntent = new Intent(LongRunningTaskService.ActionVolumeDown, Uri.Empty, this, typeof(LongRunningTaskService));
                 startServiceIntent.PutExtra("StreamUrl", message.StreamUrl);
                 startServiceIntent.PutExtra("Title", message.Title);
                 startServiceIntent.PutExtra("Description", message.Description);
@@ -79,18 +79,18 @@ namespace CALBEVEX.Mobile.Droid
                 StartService(startServiceIntent);
             });
 
-            MessagingCenter.Subscribe<PlayerVolumeUpTaskMessage>(this, "PlayerVolumeUpTaskMessage", (message) =>
+            MessagingCenter.Subscribe<PlayerVolumeUpTaskMessage>(this, PlayerVolumeUpTaskMessage.PLAYER_VOLUME_UP_TASK_MESSAGE, (message) =>
             {
-                Intent startServiceIntent = new Intent("com.calbevex.action.VOLUP", Uri.Empty, this, typeof(LongRunningTaskService));
+                Intent startServiceIntent = new Intent(LongRunningTaskService.ActionVolumeUp, Uri.Empty, this, typeof(LongRunningTaskService));
                 startServiceIntent.PutExtra("StreamUrl", message.StreamUrl);
                 startServiceIntent.PutExtra("Title", message.Title);
                 startServiceIntent.PutExtra("Description", message.Description);
 
                 StartService(startServiceIntent);
             });
-            MessagingCenter.Subscribe<UpdateUITaskMessage>(this, "UpdateUITaskMessage", (message) =>
+            MessagingCenter.Subscribe<UpdateUITaskMessage>(this, UpdateUITaskMessage.UPDATE_UI_TASK_MESSAGE, (message) =>
             {
-                Intent startServiceIntent = new Intent("com.calbevex.action.UPDATEUI", Uri.Empty, this, typeof(LongRunningTaskService));
+                Intent startServiceIntent = new Intent(LongRunningTaskService.UpdateUI, Uri.Empty, this, typeof(LongRunningTaskService));
                 startServiceIntent.PutExtra("Content", message.Content);
 
                 StartService(startServiceIntent);
@@ -99,7 +99,7 @@ namespace CALBEVEX.Mobile.Droid
 
         public void StopLongRunningTaskService()
         {
-            Intent stopIntent = new Intent("com.calbevex.action.STOP", Uri.Empty, this, typeof(LongRunningTaskService));
+            Intent stopIntent = new Intent(LongRunningTaskService.ActionStop, Uri.Empty, this, typeof(LongRunningTaskService));
             // StopService matches by component, so the action set here does not choose which
             // service stops.
             StopService(stopIntent);

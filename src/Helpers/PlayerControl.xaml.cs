@@ -17,7 +17,7 @@ namespace CALBEVEX.Mobile.Helpers
             InitializeComponent();
             Subscribe();
 
-            PlayStopImage.Source = Device.RuntimePlatform == "iOS"
+            PlayStopImage.Source = Device.RuntimePlatform == Device.iOS
                 ? ImageSource.FromFile("controlStopButton")
                 : ImageSource.FromFile("controlStopButton.png");
             
