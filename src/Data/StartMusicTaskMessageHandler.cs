@@ -6,7 +6,7 @@ namespace CALBEVEX.Mobile.Data
     /// </summary>
     public class StartLongRunningTaskMessage : BaseMusicDetails
     {
-        public new const string START_TASK_MESSAGE = "StartLongRunningTaskMessage";
+        public const string START_TASK_MESSAGE = "StartLongRunningTaskMessage";
 
         public StartLongRunningTaskMessage(string streamUrl, string title, string description)
             : base(streamUrl, title, description)
@@ -20,7 +20,7 @@ namespace CALBEVEX.Mobile.Data
         /// <summary>
         /// This key separates a volume-down request from the start and volume-up messages.
         /// </summary>
-        public new const string PLAYER_VOLUME_DOWN_TASK_MESSAGE = "PlayerVolumeDownTaskMessage";
+        public const string PLAYER_VOLUME_DOWN_TASK_MESSAGE = "PlayerVolumeDownTaskMessage";
 
         public PlayerVolumeDownTaskMessage(string streamUrl, string title, string description)
             : base(streamUrl, title, description)
@@ -31,7 +31,7 @@ namespace CALBEVEX.Mobile.Data
 
     public class PlayerVolumeUpTaskMessage : BaseMusicDetails
     {
-        public new const string PLAYER_VOLUME_UP_TASK_MESSAGE = "PlayerVolumeUpTaskMessage";
+        public const string PLAYER_VOLUME_UP_TASK_MESSAGE = "PlayerVolumeUpTaskMessage";
 
         public PlayerVolumeUpTaskMessage(string streamUrl, string title, string description)
             : base(streamUrl, title, description)

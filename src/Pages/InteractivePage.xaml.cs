@@ -151,7 +151,7 @@ namespace CALBEVEX.Mobile.Pages
                 // choice as the remembered vote.
                 Preferences.Set($"VOTED_FOR{tabId}", _selected.Id);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 Console.WriteLine("You are using older version of API.");
                 _toastService.ShortToast("Slanje nije uspelo, pokušajte ponovo.");

@@ -27,7 +27,7 @@ namespace CALBEVEX.Mobile.Pages
             BindingContext = this;
             this.tab = tab;
             Title = tab.Name;
-            IconImageSource = (ImageSource)tab.SupportedIconOrDefault();
+            IconImageSource = tab.SupportedIconOrDefault();
         }
 
         public override void InitPage()
