@@ -322,8 +322,8 @@ namespace CALBEVEX.Mobile.Droid
         // state and for ICY metadata.
         void IntializePlayer()
         {
-            var trackSelectorParameters = new ExoPlayer.Trackselection.DefaultTrackSelector(new ExoPlayer.Trackselection.AdaptiveTrackSelection.Factory(new ExoPlayer.Upstream.DefaultBandwidthMeter()));
-            _player = ExoPlayer.ExoPlayerFactory.NewSimpleInstance(this, trackSelectorParameters);
+            var trackSelector = new ExoPlayer.Trackselection.DefaultTrackSelector(new ExoPlayer.Trackselection.AdaptiveTrackSelection.Factory(new ExoPlayer.Upstream.DefaultBandwidthMeter()));
+            _player = ExoPlayer.ExoPlayerFactory.NewSimpleInstance(this, trackSelector);
             _player.AddListener(new MediaListener());
             _player.AddMetadataOutput(new MetadataListener());
         }

@@ -77,10 +77,10 @@ namespace CALBEVEX.Mobile.Helpers
 				{
 					// Without RegexOptions.Singleline the match must sit on one line, and the
 					// greedy .* runs to the last closing table tag on it.
-					var programVytvorMatch = System.Text.RegularExpressions.Regex.Match(content, @"<table.*>.*<\/table>");
-					if (programVytvorMatch.Success)
+					var tableMatch = System.Text.RegularExpressions.Regex.Match(content, @"<table.*>.*<\/table>");
+					if (tableMatch.Success)
 					{
-						var doc = XDocument.Parse(programVytvorMatch.Value);
+						var doc = XDocument.Parse(tableMatch.Value);
 						var historyItems = new List<MusicLabel>();
 						// The first two rows are skipped; each remaining row's last cell becomes
 						// one history entry.

@@ -48,7 +48,7 @@ namespace CALBEVEX.Mobile.Pages
                 Items.Add(new InteractiveDto { IsAd = true, Url = $"https://content.example/api/TabControllerApi/ad/{_tab.Id}" });
             }
 
-            var videoId = GetSelectedItemId();
+            var votedForId = GetVotedForId();
 
             foreach (var item in _tab.Items)
             {
@@ -61,7 +61,7 @@ namespace CALBEVEX.Mobile.Pages
 
                 // Restores the highlight of the remembered vote so the list opens with it
                 // selected.
-                if(dto.Id == videoId)
+                if(dto.Id == votedForId)
                 {
                     dto.ToggleBackgroundColor();
                     _selected = dto;
@@ -124,7 +124,7 @@ namespace CALBEVEX.Mobile.Pages
                 return;
             }
 
-            var votedForId = GetSelectedItemId();
+            var votedForId = GetVotedForId();
 
             // Re-sending the already remembered item would count it twice, so it is refused here.
             if(_selected.Id == votedForId)
@@ -170,7 +170,7 @@ namespace CALBEVEX.Mobile.Pages
         /// Reads the vote remembered on this device for this tab; -1 means no vote stored, so it
         /// never matches a real item id when ids are non-negative.
         /// </summary>
-        private int GetSelectedItemId()
+        private int GetVotedForId()
         {
             var key = $"VOTED_FOR{_tab.Id}";
             return Preferences.ContainsKey(key)

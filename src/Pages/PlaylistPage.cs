@@ -68,8 +68,8 @@ namespace CALBEVEX.Mobile.Pages
 
         private async void Like(object sender, EventArgs args)
         {
-            var tapGesture = (Image) sender;
-            var id = await tapGesture.FindAnyTapParameter<object>();
+            var image = (Image) sender;
+            var id = await image.FindAnyTapParameter<object>();
 
             var playlist = Playlists.Where(p => !p.IsAd).First(p => p.Id.ToString() == id.ToString());
             if (likes.Contains(id.ToString()))
